@@ -1,0 +1,9 @@
+/// <summary>
+/// Pairs a real manufacturer name with the fake name to show instead.
+/// </summary>
+public class ImportManufacturerFakeNameChange
+{
+	public string ManufacturerName { get; set; }
+
+	public string FakeName { get; set; }
+}
