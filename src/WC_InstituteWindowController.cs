@@ -196,9 +196,7 @@ public class WC_InstituteWindowController : WindowController
         if (Count > 0)
         {
             CurrentRunningSkillUpdateDurationLeft = float.Parse(SDT1.rows[0]["DurationLeft"].ToString());
-            // This is a local variable that shadows the field, so the field keeps its previous
-            // value and only the restarted coroutine gets the ID read from the row.
-            int CurrentRunningSkillID = int.Parse(SDT1.rows[0]["SkillID"].ToString());
+            CurrentRunningSkillID = int.Parse(SDT1.rows[0]["SkillID"].ToString());
             CurrentRunningSkillCategoryID = int.Parse(SDT1.rows[0]["SkillCategoryID"].ToString());
             CurrentRunningSkillUpdateDurationLeft -= IntValue;
             // Clamped to 0 so that UpdateSkillTimer takes its zero-duration branch and completes
