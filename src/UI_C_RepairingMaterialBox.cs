@@ -23,15 +23,15 @@ public class UI_C_RepairingMaterialBox : MonoBehaviour
  public bool Repairable = false;
  public void AddMaterial(int DRDBID)
  {
-  DiagResultDBID = DRDBID;
   SimpleSQL.SimpleDataTable dataTable = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT VPID,MaterialID,NeedCount,SubmitCount,ItemCount FROM DiagnosticResults as DR Left JOIN MiscellaneousItems as MI ON DR.MaterialID = MI.ItemID  " +
    "WHERE DR.ID=?",
-   DiagResultDBID );
+   DRDBID );
 
   // An unknown DiagResultDBID leaves the box untouched, because every field is set only inside
   // this branch.
   if ( dataTable.rows.Count > 0 )
   {
+   DiagResultDBID = DRDBID;
    int MaterialID = int.Parse(dataTable.rows[ 0 ][ "MaterialID" ].ToString() );
    NeedCount = int.Parse(dataTable.rows[ 0 ][ "NeedCount" ].ToString() );
    SubmitCount = int.Parse(dataTable.rows[ 0 ][ "SubmitCount" ].ToString() );
