@@ -26,6 +26,15 @@ public class Controller_IllegalItemOffers : JaldeRexSingleton<Controller_Illegal
     }
     #endregion
 
+    /// <summary>
+    /// The company's stock is checked once it is loaded and whenever an item count changes.
+    /// </summary>
+    private void Awake()
+    {
+        Company.OnCompanyDataLoaded += CompanyID => InvokeCheckIllegalItems();
+        Company.OnMiscellaneousItemCountChange += (ItemID, Count) => InvokeCheckIllegalItems();
+    }
+
     public void InvokeCheckIllegalItems()
     {
         Invoke("CheckIllegalItems", 1f);

@@ -4,7 +4,6 @@ using Xunit;
 
 public class RampTests
 {
-    internal static T Ui<T>(Component parent, string name) where T : Component => Scene.Ui<T>(name, parent.transform);
     static void Sql(string sql) => Scene.Db.Execute(sql);
     static bool Shows(Component c) => c.gameObject.activeSelf;
     static StaticVehicle Sedan => GameController.Instance.getStaticVehicleData(3);
@@ -13,10 +12,10 @@ public class RampTests
 
     static UI_C_RepairingMaterialBox Box() => Scene.Build<UI_C_RepairingMaterialBox>("RepairingMaterialBox", null, b =>
     {
-        b.MaterialImage = Ui<Image>(b, "MaterialImage");
-        b.Icon_MaterialSubmited = Ui<Image>(b, "Icon_MaterialSubmited");
-        b.txt_NeededMaterialCount = Ui<Text>(b, "txt_NeededMaterialCount");
-        b.MaterialButton = Ui<Button>(b, "MaterialButton");
+        b.MaterialImage = Scene.Ui<Image>(b, "MaterialImage");
+        b.Icon_MaterialSubmited = Scene.Ui<Image>(b, "Icon_MaterialSubmited");
+        b.txt_NeededMaterialCount = Scene.Ui<Text>(b, "txt_NeededMaterialCount");
+        b.MaterialButton = Scene.Ui<Button>(b, "MaterialButton");
     });
 
     readonly List<VehiclePartDetachJob> done = new();
@@ -25,12 +24,12 @@ public class RampTests
     {
         UI_C_RunningDetach_VehiclePart row = Scene.Build<UI_C_RunningDetach_VehiclePart>("RunningDetach_VehiclePart", null, r =>
         {
-            r.txt_VehiclePartName = Ui<Text>(r, "txt_VehiclePartName");
-            r.img_VehiclePart = Ui<Image>(r, "img_VehiclePart");
-            r.pb_DetachStatus = Ui<Slider>(r, "pb_DetachStatus");
-            r.btn_FinishDetaching = Ui<Button>(r, "btn_FinishDetaching");
-            r.txt_DiamondCount = Ui<Text>(r.btn_FinishDetaching, "txt_DiamondCount");
-            r.txt_DetachSecondsLeft = Ui<Text>(r, "txt_DetachSecondsLeft");
+            r.txt_VehiclePartName = Scene.Ui<Text>(r, "txt_VehiclePartName");
+            r.img_VehiclePart = Scene.Ui<Image>(r, "img_VehiclePart");
+            r.pb_DetachStatus = Scene.Ui<Slider>(r, "pb_DetachStatus");
+            r.btn_FinishDetaching = Scene.Ui<Button>(r, "btn_FinishDetaching");
+            r.txt_DiamondCount = Scene.Ui<Text>(r.btn_FinishDetaching, "txt_DiamondCount");
+            r.txt_DetachSecondsLeft = Scene.Ui<Text>(r, "txt_DetachSecondsLeft");
         });
         row.OnDetachCompleted += done.Add;
         return row;

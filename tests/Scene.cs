@@ -58,6 +58,8 @@ public static class Scene
 
     public static T Ui<T>(string name, Transform parent = null) where T : Component => Object(name, parent).AddComponent<T>();
 
+    public static T Ui<T>(Component parent, string name) where T : Component => Ui<T>(name, parent.transform);
+
     public static Button Button(string name, Transform parent = null) => Ui<Button>(name, parent);
 
     public static Text Text(Button button) => Ui<Text>("Text", button.transform);

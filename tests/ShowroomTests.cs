@@ -14,11 +14,11 @@ public class ShowroomTests
         ShowroomController.Instance.SellWorkers.Add(new ShowroomSellWorker { VehicleID = 1, SecondsToSellLeft = 61 });
         UI_C_VehicleSellBar prefab = Scene.Build<UI_C_VehicleSellBar>("prefab_VehicleSellBar", null, b =>
         {
-            b.txt_VehicleName = RampTests.Ui<Text>(b, "txt_VehicleName");
-            b.img_Vehicle = RampTests.Ui<Image>(b, "img_Vehicle");
-            b.txt_SellPrice = RampTests.Ui<Text>(b, "txt_SellPrice");
-            b.txt_SecondsToSell = RampTests.Ui<Text>(b, "txt_SecondsToSell");
-            b.txt_SecondsToSellLeft = RampTests.Ui<Text>(b, "txt_SecondsToSellLeft");
+            b.txt_VehicleName = Scene.Ui<Text>(b, "txt_VehicleName");
+            b.img_Vehicle = Scene.Ui<Image>(b, "img_Vehicle");
+            b.txt_SellPrice = Scene.Ui<Text>(b, "txt_SellPrice");
+            b.txt_SecondsToSell = Scene.Ui<Text>(b, "txt_SecondsToSell");
+            b.txt_SecondsToSellLeft = Scene.Ui<Text>(b, "txt_SecondsToSellLeft");
         });
         UI_C_Showroom_Tab_Vehicles tab = Scene.Build<UI_C_Showroom_Tab_Vehicles>("Tab_Vehicles", null, t =>
         {
@@ -43,9 +43,9 @@ public class ShowroomTests
         Scene.Db.Execute("INSERT INTO VehicleShowroomSlot (VSID, VID) VALUES (1, 1)");
         UI_C_Showroom_UpgradeSpace_Retail retail = Scene.Build<UI_C_Showroom_UpgradeSpace_Retail>("UpgradeSpace_Retail", null, r =>
         {
-            r.txt_SpaceValue = RampTests.Ui<Text>(r, "txt_SpaceValue");
-            r.txt_UpgradePrice = RampTests.Ui<Text>(r, "txt_UpgradePrice");
-            r.btn_Upgrade = RampTests.Ui<Button>(r, "btn_Upgrade");
+            r.txt_SpaceValue = Scene.Ui<Text>(r, "txt_SpaceValue");
+            r.txt_UpgradePrice = Scene.Ui<Text>(r, "txt_UpgradePrice");
+            r.btn_Upgrade = Scene.Ui<Button>(r, "btn_Upgrade");
         });
 
         retail.UpdateUpgradeBar();
