@@ -8,7 +8,6 @@ using UnityEngine;
 public class Company
 {
     public int CompanyDatabaseID;
-    public string CompanyName;
     public int Level;
     public double Money;
     public int Energy;

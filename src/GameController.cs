@@ -104,11 +104,10 @@ public class GameController : JaldeRexSingleton<GameController>
 
     private void Start()
     {
-        SimpleSQL.SimpleDataTable CompanyTable = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT CID, CompanyName, Level, Money, Energy FROM Company ORDER BY CID LIMIT 1");
+        SimpleSQL.SimpleDataTable CompanyTable = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT CID, Level, Money, Energy FROM Company ORDER BY CID LIMIT 1");
         SelectedCompany = new Company
         {
             CompanyDatabaseID = int.Parse(CompanyTable.rows[0]["CID"].ToString()),
-            CompanyName = CompanyTable.rows[0]["CompanyName"].ToString(),
             Level = int.Parse(CompanyTable.rows[0]["Level"].ToString()),
             Money = double.Parse(CompanyTable.rows[0]["Money"].ToString()),
             Energy = int.Parse(CompanyTable.rows[0]["Energy"].ToString()),
