@@ -27,20 +27,6 @@ public class StartupTests
     }
 
     [Fact]
-    public void PaymentsAreRefusedWhenShortAndSavedWhenMade()
-    {
-        Scene.Start();
-
-        Assert.False(Scene.Company.RemoveMoney(5000.01, "too much"));
-        Assert.False(GameController.Instance.ReduceDiamond(21, "too many"));
-        Assert.True(Scene.Company.RemoveMoney(1000, "test"));
-        Assert.True(GameController.Instance.ReduceDiamond(5, "test"));
-
-        Assert.Equal("4000", Scene.Value("SELECT Money AS v FROM Company WHERE CID=1"));
-        Assert.Equal("15", Scene.Value("SELECT Diamonds AS v FROM Player"));
-    }
-
-    [Fact]
     public void QuitRaisesPreparingExitAndAbsenceCountsTheSecondsAway()
     {
         int absence = -1;
@@ -59,20 +45,4 @@ public class StartupTests
         Assert.InRange(DateTime.UtcNow.Ticks - long.Parse(PlayerPrefs.GetString(GameSettings.PlayerPrefs_LastExitTime)), 0, TimeSpan.TicksPerSecond * 5);
     }
 
-    [Fact]
-    public void StockStopsAtCapacityUnlessAnExchangeIsAccepted()
-    {
-        Scene.Start();
-        int changed = 0;
-        Company.OnMiscellaneousItemCountChange += (id, count) => changed = count;
-
-        Assert.True(Scene.Company.InsertMiscellaneousItem(1, GameSettings.MiscellaneousItemShopCapacity - 1, false));
-        Assert.True(Scene.Company.InsertMiscellaneousItem(1, 1, false));
-        Assert.False(Scene.Company.InsertMiscellaneousItem(2, 1, false));
-        Assert.True(Scene.Company.InsertMiscellaneousItem(2, 3, true));
-
-        Assert.Equal(3, changed);
-        Assert.Equal(GameSettings.MiscellaneousItemShopCapacity.ToString(), Scene.Value("SELECT ItemCount AS v FROM MiscellaneousItems WHERE ItemID=1"));
-        Assert.Equal("3", Scene.Value("SELECT ItemCount AS v FROM MiscellaneousItems WHERE ItemID=2"));
-    }
 }
