@@ -44,5 +44,4 @@ public class StartupTests
         Assert.True(exiting);
         Assert.InRange(DateTime.UtcNow.Ticks - long.Parse(PlayerPrefs.GetString(GameSettings.PlayerPrefs_LastExitTime)), 0, TimeSpan.TicksPerSecond * 5);
     }
-
 }
