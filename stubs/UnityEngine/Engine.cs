@@ -168,10 +168,8 @@ namespace UnityEngine
             GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
             Dictionary<Object, Object> copies = new Dictionary<Object, Object>();
             GameObject copy = CopyTree(source, copies);
-            copy.SetActive(false);
             foreach (KeyValuePair<Object, Object> pair in copies.Where(p => p.Key is Component).ToList()) CopyFields(pair.Key, pair.Value, copies);
             copy.transform.SetParent(parent);
-            copy.SetActive(source.activeSelf);
             return (T)copies[original];
         }
 
