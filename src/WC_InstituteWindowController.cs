@@ -286,6 +286,8 @@ public class WC_InstituteWindowController : WindowController
                     }
 
                     UpdateVisualData();
+                    CurrentRunningSkillID = SkillItem.DiagnosticScannerID;
+                    CurrentRunningSkillUpdateDurationLeft = SkillItem.Learn_Duration;
                 }
             }
             else
@@ -307,13 +309,10 @@ public class WC_InstituteWindowController : WindowController
                     }
 
                     UpdateVisualData();
+                    CurrentRunningSkillID = SkillItem.DiagnosticScannerID;
+                    CurrentRunningSkillUpdateDurationLeft = SkillItem.Learn_Duration;
                 }
             }
-            // Set whether or not the purchase succeeded, so a failed charge still leaves these
-            // fields pointing at the tool. UpdateVisualData later overwrites them from the row if
-            // one exists.
-            CurrentRunningSkillID = SkillItem.DiagnosticScannerID;
-            CurrentRunningSkillUpdateDurationLeft = SkillItem.Learn_Duration;
         }
     }
 
@@ -338,13 +337,13 @@ public class WC_InstituteWindowController : WindowController
 
         if (SkillLevelDataData != null)
         {
-            CurrentRunningSkillID = NextLevelID;
-            CurrentRunningSkillUpdateDurationLeft = SkillLevelDataData.Duration;
             if (SkillLevelDataData.Diamond > 0)
             {
                 //Diamonds
                 if (JaldeRexSingleton<GameController>.Instance.ReduceDiamond(SkillLevelDataData.Diamond, "UpdateSkill " + SkillItem.SkillName + " " + NextLevelID))
                 {
+                    CurrentRunningSkillID = NextLevelID;
+                    CurrentRunningSkillUpdateDurationLeft = SkillLevelDataData.Duration;
                     // The same duration goes into both UpdateDuration and DurationLeft: the total
                     // stays fixed and the remaining time counts down.
                     int Executed = JaldeRexSingleton<DatabaseController>.Instance.dbManager.Execute("INSERT INTO CompanySkillUpdate (CID,SkillID,SkillLevel,UpdateDuration,DurationLeft,SkillCategoryID) VALUES (?, ?, ?, ?, ?, ?)", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillItem.SkillID, NextLevelID, SkillLevelDataData.Duration, SkillLevelDataData.Duration, SkillItem.SkillCategoryID);
@@ -368,6 +367,8 @@ public class WC_InstituteWindowController : WindowController
                 //Money
                 if (JaldeRexSingleton<GameController>.Instance.SelectedCompany.RemoveMoney(SkillLevelDataData.Money, "UpdateSkill " + SkillItem.SkillName + " " + NextLevelID))
                 {
+                    CurrentRunningSkillID = NextLevelID;
+                    CurrentRunningSkillUpdateDurationLeft = SkillLevelDataData.Duration;
                     int Executed = JaldeRexSingleton<DatabaseController>.Instance.dbManager.Execute("INSERT INTO CompanySkillUpdate (CID,SkillID,SkillLevel,UpdateDuration,DurationLeft,SkillCategoryID) VALUES (?, ?, ?, ?, ?, ?)", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillItem.SkillID, NextLevelID, SkillLevelDataData.Duration, SkillLevelDataData.Duration, SkillItem.SkillCategoryID);
 
                     if (Executed == -1)

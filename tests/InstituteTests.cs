@@ -105,7 +105,7 @@ public class InstituteTests
     }
 
     [Fact]
-    public void RefusedPaymentsChangeNothingInTheDatabase()
+    public void RefusedPaymentsChangeNothingInTheDatabaseAndSkillLinksStillOpenTheirPage()
     {
         Start(() => Scene.Db.Execute("UPDATE Company SET Money=100; UPDATE Player SET Diamonds=2; INSERT INTO CompanySkill (CID,SkillID,SkillLevel) VALUES (1,1,1)"));
         Open();
@@ -114,6 +114,8 @@ public class InstituteTests
         Click(window.SV_Container_Engine, "Engine Repair");
         window.CloseWindow();
         Assert.Equal("2 100.0 - - 1:1", State());
+        institute.On_OpenSkillLearnTabClicked(4);
+        Assert.Equal(4, window.SubPageData.Single(p => p.SubPage.activeSelf).PageIndex);
 
         Scene.Db.Execute("UPDATE CompanySkill SET SkillLevel=2");
         Open();
