@@ -117,13 +117,12 @@ public class UI_C_RunningDetach_VehiclePart : MonoBehaviour
         float BarAmount = DetachQueueValue.SecondsElapsedToDetach / DetachQueueValue.SecondsToDetach;
         pb_DetachStatus.value = BarAmount;
 
-        // The cast truncates, so 0.9 seconds left already counts as 0 and completes the job.
         int SecondsLeft = (int)( DetachQueueValue.SecondsToDetach - DetachQueueValue.SecondsElapsedToDetach );
 
         txt_DetachSecondsLeft.text = GameSettings.getFormattedSeconds( SecondsLeft );
         txt_DiamondCount.text = GameSettings.getVehiclePartDetachSpeedUpdiamondCost( SecondsLeft ).ToString( "N0" );
 
-        if ( SecondsLeft <= 0 )
+        if ( DetachQueueValue.SecondsToDetach - DetachQueueValue.SecondsElapsedToDetach <= 0 )
         {
             btn_FinishDetaching.gameObject.SetActive( false );
             pb_DetachStatus.value = 100;
@@ -138,9 +137,8 @@ public class UI_C_RunningDetach_VehiclePart : MonoBehaviour
     /// </summary>
     void FinishVehiclePartDetachingWithDiamonds()
     {
-        // The cost is priced on the full detach duration, not on the time remaining that the label
-        // shows.
-        int ReduceDiamondCount = GameSettings.getVehiclePartDetachSpeedUpdiamondCost( Job.SecondsToDetach );
+        // Priced on the whole seconds left, as the button's label shows.
+        int ReduceDiamondCount = GameSettings.getVehiclePartDetachSpeedUpdiamondCost( (int)( Job.SecondsToDetach - Job.SecondsElapsedToDetach ) );
 
         if ( JaldeRexSingleton<GameController>.Instance.ReduceDiamond(ReduceDiamondCount, (Job.VehicleID + " | " + Job.VehiclePartTypeID + " VehiclePart SpeedUp Detaching") ) )
         {

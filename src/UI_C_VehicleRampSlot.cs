@@ -26,8 +26,8 @@ public class UI_C_VehicleRampSlot : MonoBehaviour
                 Job.On_DetachSecondsChange();
                 if (Job.SecondsElapsedToDetach >= Job.SecondsToDetach)
                 {
-                    UpdateVehiclePartsDatabase(Job);
                     vehiclePartDetachJobs.Remove(Job);
+                    UpdateVehiclePartsDatabase(Job);
                 }
             }
             yield return null;
@@ -35,10 +35,16 @@ public class UI_C_VehicleRampSlot : MonoBehaviour
     }
 
     /// <summary>
-    /// Writes the job's elapsed seconds to its row in VehicleParts.
+    /// Writes the job's elapsed seconds to its row in VehicleParts. A job finished early by its row,
+    /// which stops this slot's coroutines, is still queued: it leaves the queue here and the timer
+    /// starts again on the next job.
     /// </summary>
     public void UpdateVehiclePartsDatabase(VehiclePartDetachJob Job)
     {
         JaldeRexSingleton<DatabaseController>.Instance.dbManager.Execute("UPDATE VehicleParts SET SecondsElapsedToDetach=? WHERE VID=? and VehiclePartTypeID=?", Job.SecondsElapsedToDetach, Job.VehicleID, Job.VehiclePartTypeID);
+        if (Job.SecondsElapsedToDetach >= Job.SecondsToDetach && vehiclePartDetachJobs.Remove(Job))
+        {
+            StartCoroutine(DetachTimer());
+        }
     }
 }

@@ -101,29 +101,30 @@ public class RampTests
         Assert.Equal(("00:00:50", "1"), (row.txt_DetachSecondsLeft.text, row.txt_DiamondCount.text));
         Assert.Empty(done);
 
-        Scene.Frames(2, 40);
+        Scene.Frames(52 * 60, 1f / 60);
         Assert.Equal(("Finished", 100f, false, "90", 0), (row.txt_DetachSecondsLeft.text, row.pb_DetachStatus.value,
             Shows(row.btn_FinishDetaching), Elapsed(2), slot.vehiclePartDetachJobs.Count));
         Assert.Equal(new[] { job }, done);
     }
 
     [Fact]
-    public void FinishWithDiamondsChargesSavesAndCompletesOnlyWhenPaid()
+    public void FinishWithDiamondsChargesTheShownCostOnlyWhenPaidThenTheQueueGoesOn()
     {
         Scene.Start();
-        VehiclePartDetachJob body = Job(7);
-        UI_C_VehicleRampSlot slot = Slot(body, Job(2));
+        VehiclePartDetachJob body = Job(7), door = Job(2);
+        UI_C_VehicleRampSlot slot = Slot(body, door);
         UI_C_RunningDetach_VehiclePart row = Row();
 
         row.UpdateData(body, Sedan, slot);
+        Row().UpdateData(door, Sedan, slot);
         Assert.Equal(("Body", "Vehicles/Vehicle_3_8", "00:01:30", "2"), Shown(row));
         Assert.False(row.btn_FinishDetaching.interactable);
-        Scene.Frames(1, 0);
-        Assert.True(row.btn_FinishDetaching.interactable);
+        Scene.Frames(40, 1);
+        Assert.Equal(("00:00:50", "1", true), (row.txt_DetachSecondsLeft.text, row.txt_DiamondCount.text, row.btn_FinishDetaching.interactable));
 
-        GameController.Instance.ReduceDiamond(19, "test");
+        GameController.Instance.ReduceDiamond(20, "test");
         row.btn_FinishDetaching.onClick.Invoke();
-        Assert.Equal(("00:01:30", 1, "0"), (row.txt_DetachSecondsLeft.text, GameController.Instance.Diamonds, Elapsed(7)));
+        Assert.Equal(("00:00:50", 0, "0"), (row.txt_DetachSecondsLeft.text, GameController.Instance.Diamonds, Elapsed(7)));
         Assert.Empty(done);
 
         GameController.Instance.AddDiamond(1, "test");
@@ -132,6 +133,10 @@ public class RampTests
         Assert.Equal(("Finished", false, 0, "90", "0"), (row.txt_DetachSecondsLeft.text, Shows(row.btn_FinishDetaching),
             GameController.Instance.Diamonds, Elapsed(7), Elapsed(2)));
         Assert.Equal(new[] { body }, done);
+
+        Scene.Frames(90, 1);
+        Assert.Equal(("90", "90", 0), (Elapsed(7), Elapsed(2), slot.vehiclePartDetachJobs.Count));
+        Assert.Equal(new[] { body, door }, done);
     }
 
     [Fact]
