@@ -40,6 +40,11 @@ public class WC_FoundIllegalItem : WindowController
         base.Awake();
     }
 
+    private void OnDestroy()
+    {
+        GameController.OnIllegalItemWarningButtonClicked -= GameController_OnIllegalItemWarningButtonClicked;
+    }
+
     /// <summary>
     /// Runs for every click of the warning button, even while the window is hidden, so the success
     /// and fail icons are reset before the item is shown.

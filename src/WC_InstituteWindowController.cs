@@ -60,8 +60,7 @@ public class WC_InstituteWindowController : WindowController
     private bool CR_running;
 
     /// <summary>
-    /// Subscribes to static events and never unsubscribes here, so this window must live as long as
-    /// those publishers or handlers will fire on a destroyed object.
+    /// Subscribes to static events; OnDestroy unsubscribes, so a destroyed window is not called.
     /// </summary>
     public override void Awake()
     {
@@ -79,6 +78,15 @@ public class WC_InstituteWindowController : WindowController
             item.SubPageMenuItem.GetComponent<Button>().onClick.RemoveAllListeners();
             item.SubPageMenuItem.GetComponent<Button>().onClick.AddListener(() => OpenIntituteSubPage(item.SubPage));
         }
+    }
+
+    private void OnDestroy()
+    {
+        InstituteController.OnInstituteClicked -= InstituteController_OnInstituteClicked;
+        Company.OnCompanyDataLoaded -= Company_OnCompanyDataLoaded;
+        AbsenceTimer.OnAbsenceTimerCalculated -= AbsenceTimer_OnAbsenceTimerCalculated;
+        InstituteController.OnOpenSkillLearnTabClicked -= InstituteController_OnOpenSkillLearnTabClicked;
+        GameController.OnPreparingExitGame -= GameController_OnPreparingExitGame;
     }
 
     /// <summary>

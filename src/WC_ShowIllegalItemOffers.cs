@@ -20,9 +20,14 @@ public class WC_ShowIllegalItemOffers : WindowController
 
     public override void Awake()
     {
-        // The handler is added in Awake and is never removed in the code shown here.
+        // The handler is added in Awake and removed in OnDestroy.
         Controller_IllegalItemOffers.OnShowOfferButtonClicked += Controller_IllegalItemOffers_OnShowOfferButtonClicked;
         base.Awake();
+    }
+
+    private void OnDestroy()
+    {
+        Controller_IllegalItemOffers.OnShowOfferButtonClicked -= Controller_IllegalItemOffers_OnShowOfferButtonClicked;
     }
 
     public override void CloseWindow()

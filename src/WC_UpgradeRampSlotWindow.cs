@@ -37,8 +37,8 @@ public class WC_UpgradeRampSlotWindow : WindowController
     public override void Awake()
     {
         base.Awake();
-        // Subscribed once in Awake so the window can be opened for a slot while inactive; there is
-        // no matching unsubscribe in this class.
+        // Subscribed once in Awake so the window can be opened for a slot while inactive;
+        // OnDestroy unsubscribes.
         GameController.OnRampSlotUpgradeClicked += GameController_OnRampSlotUpgradeClicked;
 
         // Clearing listeners first keeps a second Awake call from stacking duplicate click
@@ -58,6 +58,11 @@ public class WC_UpgradeRampSlotWindow : WindowController
         {
             UpgradeToLevel(4);
         });
+    }
+
+    private void OnDestroy()
+    {
+        GameController.OnRampSlotUpgradeClicked -= GameController_OnRampSlotUpgradeClicked;
     }
 
 

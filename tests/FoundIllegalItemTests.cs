@@ -72,6 +72,11 @@ public class FoundIllegalItemTests
         Assert.True(w.Icon_Indicator_Success.activeSelf);
         Scene.Frames(11);
         Assert.Equal(("warning 7", false), (raised.Single(), w.Container.activeSelf));
+
+        UnityEngine.Object.Destroy(w.gameObject);
+        Scene.Frames(1);
+        GameController.Instance.On_IllegalItemWarningButtonClicked(2);
+        Assert.False(w.Container.activeSelf);
     }
 
     [Fact]

@@ -79,6 +79,11 @@ public class IllegalItemOffersTests
         Assert.False(w.Container.activeSelf);
         Assert.Equal(3, controller.currentIllegalItemOffers.Count);
         Assert.NotSame(offers, controller.currentIllegalItemOffers);
+
+        UnityEngine.Object.Destroy(w.gameObject);
+        Scene.Frames(1);
+        controller.On_ShowOfferButtonClicked();
+        Assert.False(w.Container.activeSelf);
     }
 
     [Fact]

@@ -61,6 +61,12 @@ public class InstituteTests
         Assert.Equal("20 3500.0 - 1 -", State());
         Assert.True(!window.SkillRunningUpdateContainer.activeSelf && window.IntituteSubPages.activeSelf);
         Assert.Equal("OBD Reader: done", Bars(window.SV_Container_DiagnosticTools).Last());
+
+        window.CloseWindow();
+        UnityEngine.Object.Destroy(window.gameObject);
+        Scene.Frames(1);
+        institute.On_InstituteClicked();
+        Assert.False(window.Container.activeSelf);
     }
 
     [Fact]

@@ -32,6 +32,11 @@ public class SlotUpgradeTests
         Assert.Equal(14, GameController.Instance.Diamonds);
         Assert.False(window.Container.activeSelf);
         Assert.Equal(new[] { 1, 1, 1 }, completed);
+
+        UnityEngine.Object.Destroy(window.gameObject);
+        Scene.Frames(1);
+        slot.Open(1);
+        Assert.False(window.Container.activeSelf);
     }
 
     static void Refuse<T>(Slot slot) where T : WindowController

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's frame loop: the host (the example or a test) calls Step once a
 // frame, and Pause/Quit when the application would be paused or closed. It runs Awake, Start,
-// Update, coroutines, Invoke and deferred Destroy as Unity does; nothing else.
+// Update, coroutines, Invoke, deferred Destroy and OnDestroy as Unity does; nothing else.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -153,12 +153,13 @@ namespace UnityEngine
             objects.Remove(go);
             foreach (Component c in go.components)
             {
-                c.destroyed = true;
                 if (c is MonoBehaviour b)
                 {
+                    if (b.awoken && !b.destroyed) Call(b, "OnDestroy");
                     StopCoroutines(b);
                     invokes.RemoveAll(i => i.Owner == b);
                 }
+                c.destroyed = true;
             }
             foreach (Transform child in go.transform) Mark(child.gameObject);
         }
