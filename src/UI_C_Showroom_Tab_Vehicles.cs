@@ -24,7 +24,7 @@ public class UI_C_Showroom_Tab_Vehicles : MonoBehaviour
       "FROM VehicleShowroomSlot as VSS " +
       "Left Join Vehicles as V ON VSS.VID = V.VID " +
       "Left Join VehicleParts as VP ON VSS.VID = VP.VID " +
-      "WHERE V.CID = ? group by VP.VID",
+      "WHERE V.CID = ? group by V.VID",
          JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID );
 
 

@@ -9,7 +9,7 @@ public class ShowroomTests
     {
         Scene.Start();
         Scene.Db.Execute("INSERT INTO Vehicles (VID, CID, VehicleTypeID, VehicleColorID) VALUES (1, 1, 3, 2), (2, 1, 3, 4), (3, 2, 3, 1)");
-        Scene.Db.Execute("INSERT INTO VehicleParts (VID, VehiclePartTypeID) VALUES (1, 2), (2, 2), (3, 2)");
+        Scene.Db.Execute("INSERT INTO VehicleParts (VID, VehiclePartTypeID) VALUES (3, 2)");
         Scene.Db.Execute("INSERT INTO VehicleShowroomSlot (VSID, VID, SellPrice, SecondsToSell, SecondsToSellLeft) VALUES (1, 1, 750, 3600, 600), (1, 2, 500, 120, 90), (2, 3, 1, 1, 1)");
         ShowroomController.Instance.SellWorkers.Add(new ShowroomSellWorker { VehicleID = 1, SecondsToSellLeft = 61 });
         UI_C_VehicleSellBar prefab = Scene.Build<UI_C_VehicleSellBar>("prefab_VehicleSellBar", null, b =>
