@@ -266,9 +266,6 @@ public class WC_InstituteWindowController : WindowController
     /// </summary>
     private void UpdateSkill(StaticDiagnosticScanner SkillItem)
     {
-        // Category 0 is what UpdateSkillTimer and UpdateVisualData use to tell a tool from a
-        // skill.
-        CurrentRunningSkillCategoryID = 0;
         SimpleDataTable SDT1 = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM DiagnosticScanner where CID=? and DiagnosticID=?", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillItem.DiagnosticScannerID);
         int Count = SDT1.rows.Count;
         if (Count <= 0)
@@ -294,6 +291,9 @@ public class WC_InstituteWindowController : WindowController
                     }
 
                     UpdateVisualData();
+                    // Category 0 is what UpdateSkillTimer and UpdateVisualData use to tell a tool
+                    // from a skill.
+                    CurrentRunningSkillCategoryID = 0;
                     CurrentRunningSkillID = SkillItem.DiagnosticScannerID;
                     CurrentRunningSkillUpdateDurationLeft = SkillItem.Learn_Duration;
                 }
@@ -317,6 +317,7 @@ public class WC_InstituteWindowController : WindowController
                     }
 
                     UpdateVisualData();
+                    CurrentRunningSkillCategoryID = 0;
                     CurrentRunningSkillID = SkillItem.DiagnosticScannerID;
                     CurrentRunningSkillUpdateDurationLeft = SkillItem.Learn_Duration;
                 }
@@ -340,9 +341,6 @@ public class WC_InstituteWindowController : WindowController
         }
         int NextLevelID = SkillLevel + 1;
         SkillLevelData SkillLevelDataData = SkillItem.skillLevelDataList.Find(x => x.Level == NextLevelID);
-        // Assigned before the cost check, so a failed payment still changes the category field.
-        CurrentRunningSkillCategoryID = SkillItem.SkillCategoryID;
-
         if (SkillLevelDataData != null)
         {
             if (SkillLevelDataData.Diamond > 0)
@@ -350,6 +348,7 @@ public class WC_InstituteWindowController : WindowController
                 //Diamonds
                 if (JaldeRexSingleton<GameController>.Instance.ReduceDiamond(SkillLevelDataData.Diamond, "UpdateSkill " + SkillItem.SkillName + " " + NextLevelID))
                 {
+                    CurrentRunningSkillCategoryID = SkillItem.SkillCategoryID;
                     CurrentRunningSkillID = NextLevelID;
                     CurrentRunningSkillUpdateDurationLeft = SkillLevelDataData.Duration;
                     // The same duration goes into both UpdateDuration and DurationLeft: the total
@@ -375,6 +374,7 @@ public class WC_InstituteWindowController : WindowController
                 //Money
                 if (JaldeRexSingleton<GameController>.Instance.SelectedCompany.RemoveMoney(SkillLevelDataData.Money, "UpdateSkill " + SkillItem.SkillName + " " + NextLevelID))
                 {
+                    CurrentRunningSkillCategoryID = SkillItem.SkillCategoryID;
                     CurrentRunningSkillID = NextLevelID;
                     CurrentRunningSkillUpdateDurationLeft = SkillLevelDataData.Duration;
                     int Executed = JaldeRexSingleton<DatabaseController>.Instance.dbManager.Execute("INSERT INTO CompanySkillUpdate (CID,SkillID,SkillLevel,UpdateDuration,DurationLeft,SkillCategoryID) VALUES (?, ?, ?, ?, ?, ?)", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillItem.SkillID, NextLevelID, SkillLevelDataData.Duration, SkillLevelDataData.Duration, SkillItem.SkillCategoryID);
