@@ -80,14 +80,18 @@ public class WC_UpgradeRampSlotWindow : WindowController
             if (GameController.Instance.SelectedCompany.RemoveMoney(1000, "UpgradeRampSlot" + CurrentVehicleRampSlotID + "_Level" + NewLevel))
             {
                 int result = DatabaseController.Instance.dbManager.Execute("UPDATE VehicleRampSlots SET VehicleRampSlotTypeID=? WHERE VRSID=?", NewLevel, CurrentVehicleRampSlotID);
-                // Only a result of -1 is treated as failure here, and the money already taken is
-                // not returned on that path.
-                if (result != -1)
+                // -1 (a failed write) or 0 (no such slot) leaves the slot as it was, so the price
+                // is given back.
+                if (result > 0)
                 {
                     // Re-running the open handler reloads the type from the database so the
                     // buttons move on to the next level.
                     GameController_OnRampSlotUpgradeClicked(CurrentVehicleRampSlotID);
                     GameController.Instance.On_RampSlotUpgradeCompleted(CurrentVehicleRampSlotID);
+                }
+                else
+                {
+                    GameController.Instance.SelectedCompany.AddMoney(1000, "Refund UpgradeRampSlot" + CurrentVehicleRampSlotID + "_Level" + NewLevel);
                 }
             }
         }
@@ -96,10 +100,14 @@ public class WC_UpgradeRampSlotWindow : WindowController
             if (GameController.Instance.ReduceDiamond(1, "UpgradeRampSlot" + CurrentVehicleRampSlotID + "_Level" + NewLevel))
             {
                 int result = DatabaseController.Instance.dbManager.Execute("UPDATE VehicleRampSlots SET VehicleRampSlotTypeID=? WHERE VRSID=?", NewLevel, CurrentVehicleRampSlotID);
-                if (result != -1)
+                if (result > 0)
                 {
                     GameController_OnRampSlotUpgradeClicked(CurrentVehicleRampSlotID);
                     GameController.Instance.On_RampSlotUpgradeCompleted(CurrentVehicleRampSlotID);
+                }
+                else
+                {
+                    GameController.Instance.AddDiamond(1, "Refund UpgradeRampSlot" + CurrentVehicleRampSlotID + "_Level" + NewLevel);
                 }
             }
         }
@@ -108,7 +116,7 @@ public class WC_UpgradeRampSlotWindow : WindowController
             if (GameController.Instance.ReduceDiamond(5, "UpgradeRampSlot" + CurrentVehicleRampSlotID + "_Level" + NewLevel))
             {
                 int result = DatabaseController.Instance.dbManager.Execute("UPDATE VehicleRampSlots SET VehicleRampSlotTypeID=? WHERE VRSID=?", NewLevel, CurrentVehicleRampSlotID);
-                if (result != -1)
+                if (result > 0)
                 {
                     GameController_OnRampSlotUpgradeClicked(CurrentVehicleRampSlotID);
                     GameController.Instance.On_RampSlotUpgradeCompleted(CurrentVehicleRampSlotID);
@@ -116,6 +124,10 @@ public class WC_UpgradeRampSlotWindow : WindowController
                     // Only the final upgrade closes the window, since no further level remains to
                     // buy.
                     CloseWindow();
+                }
+                else
+                {
+                    GameController.Instance.AddDiamond(5, "Refund UpgradeRampSlot" + CurrentVehicleRampSlotID + "_Level" + NewLevel);
                 }
             }
         }
