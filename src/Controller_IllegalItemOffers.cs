@@ -31,9 +31,19 @@ public class Controller_IllegalItemOffers : JaldeRexSingleton<Controller_Illegal
     /// </summary>
     private void Awake()
     {
-        Company.OnCompanyDataLoaded += CompanyID => InvokeCheckIllegalItems();
-        Company.OnMiscellaneousItemCountChange += (ItemID, Count) => InvokeCheckIllegalItems();
+        Company.OnCompanyDataLoaded += Company_OnCompanyDataLoaded;
+        Company.OnMiscellaneousItemCountChange += Company_OnMiscellaneousItemCountChange;
     }
+
+    private void OnDestroy()
+    {
+        Company.OnCompanyDataLoaded -= Company_OnCompanyDataLoaded;
+        Company.OnMiscellaneousItemCountChange -= Company_OnMiscellaneousItemCountChange;
+    }
+
+    private void Company_OnCompanyDataLoaded(int CompanyID) => InvokeCheckIllegalItems();
+
+    private void Company_OnMiscellaneousItemCountChange(int ItemID, int Count) => InvokeCheckIllegalItems();
 
     public void InvokeCheckIllegalItems()
     {
