@@ -73,10 +73,7 @@ public class FoundIllegalItemTests
         Scene.Frames(11);
         Assert.Equal(("warning 7", false), (raised.Single(), w.Container.activeSelf));
 
-        UnityEngine.Object.Destroy(w.gameObject);
-        Scene.Frames(1);
-        GameController.Instance.On_IllegalItemWarningButtonClicked(2);
-        Assert.False(w.Container.activeSelf);
+        Scene.DestroyedStaysClosed(w, () => GameController.Instance.On_IllegalItemWarningButtonClicked(2));
     }
 
     [Fact]

@@ -80,10 +80,7 @@ public class IllegalItemOffersTests
         Assert.Equal(3, controller.currentIllegalItemOffers.Count);
         Assert.NotSame(offers, controller.currentIllegalItemOffers);
 
-        UnityEngine.Object.Destroy(w.gameObject);
-        Scene.Frames(1);
-        controller.On_ShowOfferButtonClicked();
-        Assert.False(w.Container.activeSelf);
+        Scene.DestroyedStaysClosed(w, controller.On_ShowOfferButtonClicked);
     }
 
     [Fact]

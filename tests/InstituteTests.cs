@@ -63,10 +63,7 @@ public class InstituteTests
         Assert.Equal("OBD Reader: done", Bars(window.SV_Container_DiagnosticTools).Last());
 
         window.CloseWindow();
-        UnityEngine.Object.Destroy(window.gameObject);
-        Scene.Frames(1);
-        institute.On_InstituteClicked();
-        Assert.False(window.Container.activeSelf);
+        Scene.DestroyedStaysClosed(window, institute.On_InstituteClicked);
     }
 
     [Fact]

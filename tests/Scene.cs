@@ -71,6 +71,15 @@ public static class Scene
         for (int i = 0; i < count; i++) Engine.Step(deltaTime);
     }
 
+    /// <summary>Destroys the window, ends the frame and raises its event again: a destroyed window stays closed.</summary>
+    public static void DestroyedStaysClosed(WindowController window, Action raise)
+    {
+        UnityEngine.Object.Destroy(window.gameObject);
+        Frames(1);
+        raise();
+        Assert.False(window.Container.activeSelf);
+    }
+
     public static string Text(Transform root, string path) => root.Find(path).GetComponent<Text>().text;
 
     /// <summary>The column "v" of the first row, as text; null when there is no row.</summary>

@@ -33,10 +33,7 @@ public class SlotUpgradeTests
         Assert.False(window.Container.activeSelf);
         Assert.Equal(new[] { 1, 1, 1 }, completed);
 
-        UnityEngine.Object.Destroy(window.gameObject);
-        Scene.Frames(1);
-        slot.Open(1);
-        Assert.False(window.Container.activeSelf);
+        Scene.DestroyedStaysClosed(window, () => slot.Open(1));
     }
 
     static void Refuse<T>(Slot slot) where T : WindowController
