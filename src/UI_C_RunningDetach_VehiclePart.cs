@@ -163,12 +163,12 @@ public class UI_C_RunningDetach_VehiclePart : MonoBehaviour
     public IEnumerator StartDetachProgress( float waitTime )
     {
         float timeElapsed = 0.0f;
-        float barAmaount = 0.0f;
+        float barAmount = 0.0f;
         while ( timeElapsed < waitTime )
         {
             timeElapsed += Time.deltaTime;
-            barAmaount = timeElapsed / waitTime;
-            pb_DetachStatus.value = barAmaount;
+            barAmount = timeElapsed / waitTime;
+            pb_DetachStatus.value = barAmount;
 
             int SecondsLeft = (int)(waitTime - timeElapsed);
             txt_DetachSecondsLeft.text = GameSettings.getFormattedSeconds( SecondsLeft );

@@ -43,22 +43,22 @@ public class UI_C_Showroom_Tab_Vehicles : MonoBehaviour
             {
                 Price = float.Parse(dataTable.rows[ i ][ "SellPrice" ].ToString());
             }
-            float SecondsdToSell = 0f;
+            float SecondsToSell = 0f;
             if ( dataTable.rows[ i ][ "SecondsToSell" ] != null )
             {
-                SecondsdToSell = float.Parse(dataTable.rows[ i ][ "SecondsToSell" ].ToString());
+                SecondsToSell = float.Parse(dataTable.rows[ i ][ "SecondsToSell" ].ToString());
             }
-            float SecondsdToSellLeft = 0f;
+            float SecondsToSellLeft = 0f;
             if ( dataTable.rows[ i ][ "SecondsToSellLeft" ] != null )
             {
-                SecondsdToSellLeft = float.Parse(dataTable.rows[ i ][ "SecondsToSellLeft" ].ToString());
+                SecondsToSellLeft = float.Parse(dataTable.rows[ i ][ "SecondsToSellLeft" ].ToString());
             }
 
             // Listing data is always passed as zero and empty here.
             int PublicListingCount = 0;
             string PublicListingName = string.Empty;
             StaticVehicle SV = JaldeRexSingleton<GameController>.Instance.getStaticVehicleData( VehicleTypeID );
-            uI_VehicleSellBar.setVehicleSellBar( VID, VehicleColorID, SV, Price, SecondsdToSell, SecondsdToSellLeft, PublicListingCount, PublicListingName );
+            uI_VehicleSellBar.setVehicleSellBar( VID, VehicleColorID, SV, Price, SecondsToSell, SecondsToSellLeft, PublicListingCount, PublicListingName );
 
             // Attaches the running sell worker, if any, so the bar can show its progress.
             ShowroomSellWorker SW = JaldeRexSingleton<ShowroomController>.Instance.SellWorkers.Where( x => x.VehicleID == VID ).FirstOrDefault();

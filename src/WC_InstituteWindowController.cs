@@ -340,26 +340,26 @@ public class WC_InstituteWindowController : WindowController
             SkillLevel = int.Parse(SDT1.rows[0]["SkillLevel"].ToString());
         }
         int NextLevelID = SkillLevel + 1;
-        SkillLevelData SkillLevelDataData = SkillItem.skillLevelDataList.Find(x => x.Level == NextLevelID);
-        if (SkillLevelDataData != null)
+        SkillLevelData NextLevelData = SkillItem.skillLevelDataList.Find(x => x.Level == NextLevelID);
+        if (NextLevelData != null)
         {
-            if (SkillLevelDataData.Diamond > 0)
+            if (NextLevelData.Diamond > 0)
             {
                 //Diamonds
-                if (JaldeRexSingleton<GameController>.Instance.ReduceDiamond(SkillLevelDataData.Diamond, "UpdateSkill " + SkillItem.SkillName + " " + NextLevelID))
+                if (JaldeRexSingleton<GameController>.Instance.ReduceDiamond(NextLevelData.Diamond, "UpdateSkill " + SkillItem.SkillName + " " + NextLevelID))
                 {
                     CurrentRunningSkillCategoryID = SkillItem.SkillCategoryID;
                     CurrentRunningSkillID = NextLevelID;
-                    CurrentRunningSkillUpdateDurationLeft = SkillLevelDataData.Duration;
+                    CurrentRunningSkillUpdateDurationLeft = NextLevelData.Duration;
                     // The same duration goes into both UpdateDuration and DurationLeft: the total
                     // stays fixed and the remaining time counts down.
-                    int Executed = JaldeRexSingleton<DatabaseController>.Instance.dbManager.Execute("INSERT INTO CompanySkillUpdate (CID,SkillID,SkillLevel,UpdateDuration,DurationLeft,SkillCategoryID) VALUES (?, ?, ?, ?, ?, ?)", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillItem.SkillID, NextLevelID, SkillLevelDataData.Duration, SkillLevelDataData.Duration, SkillItem.SkillCategoryID);
+                    int Executed = JaldeRexSingleton<DatabaseController>.Instance.dbManager.Execute("INSERT INTO CompanySkillUpdate (CID,SkillID,SkillLevel,UpdateDuration,DurationLeft,SkillCategoryID) VALUES (?, ?, ?, ?, ?, ?)", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillItem.SkillID, NextLevelID, NextLevelData.Duration, NextLevelData.Duration, SkillItem.SkillCategoryID);
 
                     if (Executed == -1)
                     {
-                        JaldeRexSingleton<GameController>.Instance.AddDiamond(SkillLevelDataData.Diamond, "Refund UpdateSkill " + SkillItem.SkillName + " " + NextLevelID);
+                        JaldeRexSingleton<GameController>.Instance.AddDiamond(NextLevelData.Diamond, "Refund UpdateSkill " + SkillItem.SkillName + " " + NextLevelID);
                         StopAllCoroutines();
-                        StartCoroutine(UpdateSkillTimer(SkillLevelDataData.Duration, NextLevelID, CurrentRunningSkillCategoryID));
+                        StartCoroutine(UpdateSkillTimer(NextLevelData.Duration, NextLevelID, CurrentRunningSkillCategoryID));
                     }
                     else
                     {
@@ -372,18 +372,18 @@ public class WC_InstituteWindowController : WindowController
             else
             {
                 //Money
-                if (JaldeRexSingleton<GameController>.Instance.SelectedCompany.RemoveMoney(SkillLevelDataData.Money, "UpdateSkill " + SkillItem.SkillName + " " + NextLevelID))
+                if (JaldeRexSingleton<GameController>.Instance.SelectedCompany.RemoveMoney(NextLevelData.Money, "UpdateSkill " + SkillItem.SkillName + " " + NextLevelID))
                 {
                     CurrentRunningSkillCategoryID = SkillItem.SkillCategoryID;
                     CurrentRunningSkillID = NextLevelID;
-                    CurrentRunningSkillUpdateDurationLeft = SkillLevelDataData.Duration;
-                    int Executed = JaldeRexSingleton<DatabaseController>.Instance.dbManager.Execute("INSERT INTO CompanySkillUpdate (CID,SkillID,SkillLevel,UpdateDuration,DurationLeft,SkillCategoryID) VALUES (?, ?, ?, ?, ?, ?)", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillItem.SkillID, NextLevelID, SkillLevelDataData.Duration, SkillLevelDataData.Duration, SkillItem.SkillCategoryID);
+                    CurrentRunningSkillUpdateDurationLeft = NextLevelData.Duration;
+                    int Executed = JaldeRexSingleton<DatabaseController>.Instance.dbManager.Execute("INSERT INTO CompanySkillUpdate (CID,SkillID,SkillLevel,UpdateDuration,DurationLeft,SkillCategoryID) VALUES (?, ?, ?, ?, ?, ?)", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillItem.SkillID, NextLevelID, NextLevelData.Duration, NextLevelData.Duration, SkillItem.SkillCategoryID);
 
                     if (Executed == -1)
                     {
-                        JaldeRexSingleton<GameController>.Instance.SelectedCompany.AddMoney(SkillLevelDataData.Money, "Refund UpdateSkill " + SkillItem.SkillName + " " + NextLevelID);
+                        JaldeRexSingleton<GameController>.Instance.SelectedCompany.AddMoney(NextLevelData.Money, "Refund UpdateSkill " + SkillItem.SkillName + " " + NextLevelID);
                         StopAllCoroutines();
-                        StartCoroutine(UpdateSkillTimer(SkillLevelDataData.Duration, NextLevelID, CurrentRunningSkillCategoryID));
+                        StartCoroutine(UpdateSkillTimer(NextLevelData.Duration, NextLevelID, CurrentRunningSkillCategoryID));
                     }
                     else
                     {
@@ -742,20 +742,20 @@ public class WC_InstituteWindowController : WindowController
 
                     int NextLevelID = CurrentSkillLevel + 1;
                     txt_SkillLevel.text = CurrentSkillLevel.ToString("N0");
-                    SkillLevelData SkillLevelDataData = SkillItem.skillLevelDataList.Find(x => x.Level == NextLevelID);
-                    if (SkillLevelDataData != null)
+                    SkillLevelData NextLevelData = SkillItem.skillLevelDataList.Find(x => x.Level == NextLevelID);
+                    if (NextLevelData != null)
                     {
-                        if (SkillLevelDataData.Diamond > 0)
+                        if (NextLevelData.Diamond > 0)
                         {
-                            txt_SkillCostValue.text = SkillLevelDataData.Diamond.ToString("N0");
+                            txt_SkillCostValue.text = NextLevelData.Diamond.ToString("N0");
                             img_SkillCost.sprite = IconDiamond;
                         }
                         else
                         {
-                            txt_SkillCostValue.text = SkillLevelDataData.Money.ToString("N2");
+                            txt_SkillCostValue.text = NextLevelData.Money.ToString("N2");
                             img_SkillCost.sprite = IconMoney;
                         }
-                        txt_SkillDuartionValue.text = GameSettings.getFormattedSeconds(SkillLevelDataData.Duration);
+                        txt_SkillDuartionValue.text = GameSettings.getFormattedSeconds(NextLevelData.Duration);
                     }
                     else
                     {
