@@ -36,7 +36,7 @@ public static class GameSettings
     /// <summary>
     /// One diamond for every started minute left.
     /// </summary>
-    public static int getVehiclePartDetachSpeedUpdiamondCost(int seconds)
+    public static int getVehiclePartDetachSpeedUpDiamondCost(int seconds)
     {
         return seconds <= 0 ? 0 : (seconds + 59) / 60;
     }

@@ -74,7 +74,7 @@ public class UI_C_RunningDetach_VehiclePart : MonoBehaviour
         } else
         {
             btn_FinishDetaching.gameObject.SetActive( true );
-            txt_DiamondCount.text = GameSettings.getVehiclePartDetachSpeedUpdiamondCost( (int)SecondsLeft ).ToString( "N0" );
+            txt_DiamondCount.text = GameSettings.getVehiclePartDetachSpeedUpDiamondCost( (int)SecondsLeft ).ToString( "N0" );
 
             pb_DetachStatus.value = 0;
             txt_DetachSecondsLeft.text = GameSettings.getFormattedSeconds( (int)SecondsLeft );
@@ -120,7 +120,7 @@ public class UI_C_RunningDetach_VehiclePart : MonoBehaviour
         int SecondsLeft = (int)( DetachQueueValue.SecondsToDetach - DetachQueueValue.SecondsElapsedToDetach );
 
         txt_DetachSecondsLeft.text = GameSettings.getFormattedSeconds( SecondsLeft );
-        txt_DiamondCount.text = GameSettings.getVehiclePartDetachSpeedUpdiamondCost( SecondsLeft ).ToString( "N0" );
+        txt_DiamondCount.text = GameSettings.getVehiclePartDetachSpeedUpDiamondCost( SecondsLeft ).ToString( "N0" );
 
         if ( DetachQueueValue.SecondsToDetach - DetachQueueValue.SecondsElapsedToDetach <= 0 )
         {
@@ -138,7 +138,7 @@ public class UI_C_RunningDetach_VehiclePart : MonoBehaviour
     void FinishVehiclePartDetachingWithDiamonds()
     {
         // Priced on the whole seconds left, as the button's label shows.
-        int ReduceDiamondCount = GameSettings.getVehiclePartDetachSpeedUpdiamondCost( (int)( Job.SecondsToDetach - Job.SecondsElapsedToDetach ) );
+        int ReduceDiamondCount = GameSettings.getVehiclePartDetachSpeedUpDiamondCost( (int)( Job.SecondsToDetach - Job.SecondsElapsedToDetach ) );
 
         if ( JaldeRexSingleton<GameController>.Instance.ReduceDiamond(ReduceDiamondCount, (Job.VehicleID + " | " + Job.VehiclePartTypeID + " VehiclePart SpeedUp Detaching") ) )
         {
@@ -172,7 +172,7 @@ public class UI_C_RunningDetach_VehiclePart : MonoBehaviour
 
             int SecondsLeft = (int)(waitTime - timeElapsed);
             txt_DetachSecondsLeft.text = GameSettings.getFormattedSeconds( SecondsLeft );
-            txt_DiamondCount.text = GameSettings.getVehiclePartDetachSpeedUpdiamondCost( SecondsLeft ).ToString( "N0" );
+            txt_DiamondCount.text = GameSettings.getVehiclePartDetachSpeedUpDiamondCost( SecondsLeft ).ToString( "N0" );
 
             yield return null;
         }      
