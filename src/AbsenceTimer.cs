@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class AbsenceTimer : MonoBehaviour
 {
-    public delegate void AbsenceTimerAction(int IntValue);
+    public delegate void AbsenceTimerAction(int Seconds);
     public static event AbsenceTimerAction OnAbsenceTimerCalculated;
     public void On_AbsenceTimerCalculated(int Seconds)
     {

@@ -13,7 +13,7 @@ public class Company
     public int Energy;
 
     #region  - - - EVENTS - - -
-    public delegate void CompanyAction(int IntValue);
+    public delegate void CompanyAction(int CompanyID);
     public static event CompanyAction OnCompanyDataLoaded;
     public void On_CompanyDataLoaded()
     {

@@ -193,11 +193,11 @@ public class WC_InstituteWindowController : WindowController
     }
 
     /// <summary>
-    /// IntValue is the number of seconds the player was away. That time is taken off the stored
+    /// SecondsAway is the number of seconds the player was away. That time is taken off the stored
     /// countdown and the timer is restarted, so training progresses while the game is closed. Only
     /// the first row is read, relying on the one-item-at-a-time rule.
     /// </summary>
-    private void AbsenceTimer_OnAbsenceTimerCalculated(int IntValue)
+    private void AbsenceTimer_OnAbsenceTimerCalculated(int SecondsAway)
     {
         SimpleDataTable SDT1 = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM CompanySkillUpdate where CID=?", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID);
         int Count = SDT1.rows.Count;
@@ -206,7 +206,7 @@ public class WC_InstituteWindowController : WindowController
             CurrentRunningSkillUpdateDurationLeft = float.Parse(SDT1.rows[0]["DurationLeft"].ToString());
             CurrentRunningSkillID = int.Parse(SDT1.rows[0]["SkillID"].ToString());
             CurrentRunningSkillCategoryID = int.Parse(SDT1.rows[0]["SkillCategoryID"].ToString());
-            CurrentRunningSkillUpdateDurationLeft -= IntValue;
+            CurrentRunningSkillUpdateDurationLeft -= SecondsAway;
             // Clamped to 0 so that UpdateSkillTimer takes its zero-duration branch and completes
             // the item on the next frame.
             if (CurrentRunningSkillUpdateDurationLeft < 0)
@@ -235,7 +235,7 @@ public class WC_InstituteWindowController : WindowController
     /// Runs once company data is loaded, because the speed-up cost and percent come from
     /// GameSettings. P0 formats 0.25 as "25 %".
     /// </summary>
-    private void Company_OnCompanyDataLoaded(int IntValue)
+    private void Company_OnCompanyDataLoaded(int CompanyID)
     {
         txt_SpeedUpValue.text = GameSettings.SpeedUpValue_DiamondCost.ToString("N0");
         txt_ReduceValue.text = LocalizationManager.GetTranslation("ReducePercent") + " " + GameSettings.SpeedUpValue_ReducePercent.ToString("P0") + "";
