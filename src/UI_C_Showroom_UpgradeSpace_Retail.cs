@@ -20,8 +20,7 @@ public class UI_C_Showroom_UpgradeSpace_Retail : MonoBehaviour
     {
         SimpleSQL.SimpleDataTable dataTable = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT RetailSpace,count(VSS.VID) as VehicleCount FROM VehicleShowroom as VS Left Join VehicleShowroomSlot as VSS ON VS.VSID=VSS.VSID WHERE  VS.CID =?",
          JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID );
-        int rowCount = dataTable.rows.Count;
-        if ( rowCount > 0 )
+        if ( dataTable.rows.Count > 0 )
         {
             VehicleCount = int.Parse(dataTable.rows[ 0 ][ "VehicleCount" ].ToString());
             RetailSpace = int.Parse(dataTable.rows[ 0 ][ "RetailSpace" ].ToString());

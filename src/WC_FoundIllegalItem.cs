@@ -361,7 +361,7 @@ public class WC_FoundIllegalItem : WindowController
 
             //Perform the insert, if it's full. Display a message.
 
-            if (JaldeRexSingleton<GameController>.Instance.SelectedCompany.InsertMiscellaneousItem(ItemID, (int)itemCount, false) == true)
+            if (JaldeRexSingleton<GameController>.Instance.SelectedCompany.InsertMiscellaneousItem(ItemID, (int)itemCount, false))
             {
                 //Play Sound
                 JaldeRexSingleton<SoundController>.Instance.PlaySound_IndicatorGame_Green();

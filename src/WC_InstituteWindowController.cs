@@ -200,8 +200,7 @@ public class WC_InstituteWindowController : WindowController
     private void AbsenceTimer_OnAbsenceTimerCalculated(int SecondsAway)
     {
         SimpleDataTable SDT1 = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM CompanySkillUpdate where CID=?", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID);
-        int Count = SDT1.rows.Count;
-        if (Count > 0)
+        if (SDT1.rows.Count > 0)
         {
             CurrentRunningSkillUpdateDurationLeft = float.Parse(SDT1.rows[0]["DurationLeft"].ToString());
             CurrentRunningSkillID = int.Parse(SDT1.rows[0]["SkillID"].ToString());
@@ -238,7 +237,7 @@ public class WC_InstituteWindowController : WindowController
     private void Company_OnCompanyDataLoaded(int CompanyID)
     {
         txt_SpeedUpValue.text = GameSettings.SpeedUpValue_DiamondCost.ToString("N0");
-        txt_ReduceValue.text = LocalizationManager.GetTranslation("ReducePercent") + " " + GameSettings.SpeedUpValue_ReducePercent.ToString("P0") + "";
+        txt_ReduceValue.text = LocalizationManager.GetTranslation("ReducePercent") + " " + GameSettings.SpeedUpValue_ReducePercent.ToString("P0");
         btn_ReduceSkillTime.onClick.RemoveAllListeners();
         btn_ReduceSkillTime.onClick.AddListener(() => ReduceTimerClicked());
     }
@@ -267,13 +266,12 @@ public class WC_InstituteWindowController : WindowController
     private void UpdateSkill(StaticDiagnosticScanner SkillItem)
     {
         SimpleDataTable SDT1 = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM DiagnosticScanner where CID=? and DiagnosticID=?", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillItem.DiagnosticScannerID);
-        int Count = SDT1.rows.Count;
-        if (Count <= 0)
+        if (SDT1.rows.Count <= 0)
         {
             if (SkillItem.Learn_Cost_Diamond > 0)
             {
                 //Diamonds
-                if (JaldeRexSingleton<GameController>.Instance.ReduceDiamond(SkillItem.Learn_Cost_Diamond, "Learn " + SkillItem.DiagnosticScannerName + ""))
+                if (JaldeRexSingleton<GameController>.Instance.ReduceDiamond(SkillItem.Learn_Cost_Diamond, "Learn " + SkillItem.DiagnosticScannerName))
                 {
                     int Executed = JaldeRexSingleton<DatabaseController>.Instance.dbManager.Execute("INSERT INTO CompanySkillUpdate (CID,SkillID,SkillLevel,UpdateDuration,DurationLeft,SkillCategoryID) VALUES (?, ?, 1, ?, ?, 0)", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillItem.DiagnosticScannerID, SkillItem.Learn_Duration, SkillItem.Learn_Duration);
 
@@ -301,7 +299,7 @@ public class WC_InstituteWindowController : WindowController
             else
             {
                 //Money
-                if (JaldeRexSingleton<GameController>.Instance.SelectedCompany.RemoveMoney(SkillItem.Learn_Cost_Money, "Learn " + SkillItem.DiagnosticScannerName + ""))
+                if (JaldeRexSingleton<GameController>.Instance.SelectedCompany.RemoveMoney(SkillItem.Learn_Cost_Money, "Learn " + SkillItem.DiagnosticScannerName))
                 {
                     int Executed = JaldeRexSingleton<DatabaseController>.Instance.dbManager.Execute("INSERT INTO CompanySkillUpdate (CID,SkillID,SkillLevel,UpdateDuration,DurationLeft,SkillCategoryID) VALUES (?, ?, 1, ?, ?, 0)", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillItem.DiagnosticScannerID, SkillItem.Learn_Duration, SkillItem.Learn_Duration);
 
@@ -333,9 +331,8 @@ public class WC_InstituteWindowController : WindowController
     private void UpdateSkill(StaticSkill SkillItem)
     {
         SimpleDataTable SDT1 = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM CompanySkill where CID=? and SkillID=?", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillItem.SkillID);
-        int Count = SDT1.rows.Count;
         int SkillLevel = 0;
-        if (Count > 0)
+        if (SDT1.rows.Count > 0)
         {
             SkillLevel = int.Parse(SDT1.rows[0]["SkillLevel"].ToString());
         }
@@ -418,7 +415,7 @@ public class WC_InstituteWindowController : WindowController
                 // example, 400 s × 0.25 displays 100 s.
                 if (CurrentRunningSkillUpdateDurationLeft >= 61)
                 {
-                    txt_SpeedUpTimer.text = LocalizationManager.GetTranslation("ReduceTime") + " " + GameSettings.getFormattedSeconds((int)(CurrentRunningSkillUpdateDurationLeft * GameSettings.SpeedUpValue_ReducePercent)) + "";
+                    txt_SpeedUpTimer.text = LocalizationManager.GetTranslation("ReduceTime") + " " + GameSettings.getFormattedSeconds((int)(CurrentRunningSkillUpdateDurationLeft * GameSettings.SpeedUpValue_ReducePercent));
                 }
 
                 if (Container.activeInHierarchy && SkillRunningSpeedUpPanel.activeInHierarchy && CurrentRunningSkillUpdateDurationLeft < 60)
@@ -443,19 +440,17 @@ public class WC_InstituteWindowController : WindowController
         // The lookup uses SkillID only. The SkillCategoryID parameter decides whether a skill or a
         // tool is applied.
         SimpleDataTable SDT1 = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM CompanySkillUpdate where CID=? and SkillID=?", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillID);
-        int Count = SDT1.rows.Count;
-        if (Count > 0)
+        if (SDT1.rows.Count > 0)
         {
             CurrentRunningSkillCategoryID = int.Parse(SDT1.rows[0]["SkillCategoryID"].ToString());
 
             if (SkillCategoryID > 0)
             {
                 SimpleDataTable SDT2 = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM CompanySkill where CID=? and SkillID=?", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillID);
-                int Count2 = SDT2.rows.Count;
                 // The new level is taken from the pending row, not from the CompanySkill row.
                 int SkillLevel = int.Parse(SDT1.rows[0]["SkillLevel"].ToString());
 
-                if (Count2 > 0)
+                if (SDT2.rows.Count > 0)
                 {
                     JaldeRexSingleton<DatabaseController>.Instance.dbManager.Execute("UPDATE CompanySkill SET SkillLevel=? WHERE CID=? and SkillID=?", SkillLevel, JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillID);
                     DataUptodate = false;
@@ -472,10 +467,9 @@ public class WC_InstituteWindowController : WindowController
             {
                 //DiagnosticTool
                 SimpleDataTable SDT2 = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM DiagnosticScanner where CID=? and DiagnosticID=?", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillID);
-                int Count2 = SDT2.rows.Count;
 
 
-                if (Count2 <= 0)
+                if (SDT2.rows.Count <= 0)
                 {
                     JaldeRexSingleton<DatabaseController>.Instance.dbManager.Execute("INSERT INTO DiagnosticScanner (CID,DiagnosticID) VALUES (?, ?)", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillID);
                     DataUptodate = false;
@@ -528,8 +522,7 @@ public class WC_InstituteWindowController : WindowController
     private void UpdateVisualData()
     {
         SimpleDataTable SDT1 = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM CompanySkillUpdate where CID=?", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID);
-        int Count = SDT1.rows.Count;
-        if (Count > 0)
+        if (SDT1.rows.Count > 0)
         {
             SkillRunningUpdateContainer.SetActive(true);
             IntituteSubPageMenu.SetActive(false);
@@ -612,8 +605,7 @@ public class WC_InstituteWindowController : WindowController
                     txt_SkillName.text = SkillItem.DiagnosticScannerName;
 
                     SimpleDataTable SDT2 = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM DiagnosticScanner where CID=? and DiagnosticID=?", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillItem.DiagnosticScannerID);
-                    int Count2 = SDT2.rows.Count;
-                    if (Count2 > 0)
+                    if (SDT2.rows.Count > 0)
                     {
                         btn_StartLearningSkill.interactable = false;
                         rt.sizeDelta = new Vector2(0, 80);
@@ -637,8 +629,7 @@ public class WC_InstituteWindowController : WindowController
                             foreach (NeededSkill Item in SkillItem.NeededSkillList)
                             {
                                 SimpleDataTable SDT3 = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM DiagnosticScanner where CID=? and DiagnosticID=?", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, Item.NeededSkillID);
-                                int Count3 = SDT3.rows.Count;
-                                if (Count3 <= 0)
+                                if (SDT3.rows.Count <= 0)
                                 {
                                     CanUpdateSkill = false;
                                 }
@@ -733,9 +724,8 @@ public class WC_InstituteWindowController : WindowController
                     txt_SkillName.text = SkillItem.SkillName;
 
                     SimpleDataTable SDT2 = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM CompanySkill where CID=? and SkillID=?", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SkillItem.SkillID);
-                    int Count2 = SDT2.rows.Count;
                     int CurrentSkillLevel = 0;
-                    if (Count2 > 0)
+                    if (SDT2.rows.Count > 0)
                     {
                         CurrentSkillLevel = int.Parse(SDT2.rows[0]["SkillLevel"].ToString());
                     }
@@ -803,10 +793,9 @@ public class WC_InstituteWindowController : WindowController
                         foreach (NeededSkill Item in SkillItem.NeededSkillList)
                         {
                             SimpleDataTable SDT3 = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM CompanySkill where CID=? and SkillID=?", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, Item.NeededSkillID);
-                            int Count3 = SDT3.rows.Count;
                             // Each prerequisite must exist at NeededSkillLevel or higher; any one
                             // that fails disables the button.
-                            if (Count3 > 0)
+                            if (SDT3.rows.Count > 0)
                             {
                                 int NeededSkillLevel = int.Parse(SDT3.rows[0]["SkillLevel"].ToString());
                                 if (NeededSkillLevel < Item.NeededSkillLevel)

@@ -6,10 +6,6 @@ public class WC_LanguageSelectWindow : WindowController
     public RectTransform LanguageButtonPanel;
     public GameObject prefab_LanguageSelectButton;
 
-    public WC_LanguageSelectWindow()
-    {
-    }
-
     public void OpenLanguageSelectWindow()
     {
         // Destroy all language selection buttons
@@ -27,7 +23,7 @@ public class WC_LanguageSelectWindow : WindowController
         // Create new language selection button for each language
         foreach (string LanguageName in languageList)
         {
-            var tmpButton = (GameObject)Instantiate(prefab_LanguageSelectButton, LanguageButtonPanel);
+            var tmpButton = Instantiate(prefab_LanguageSelectButton, LanguageButtonPanel);
             tmpButton.name = "LanguageSelect_" + LanguageName;
             // The prefab must have a child named "Text" with a Text component.
             var tmpText = tmpButton.transform.Find("Text").GetComponent<Text>();
